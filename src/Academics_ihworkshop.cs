@@ -167,7 +167,7 @@ public class Academics_ihworkshop : System.Web.UI.Page
                         strb.Append("<tr class='gvHeaderStyle'><td width='50%' align='left'>Staff</td><td align='left'>Students</td></tr>");
                         strb.Append("<tr>");
                             strb.Append("<td valign='top'>");
-                                strb.Append("<div style='height:200px;overflo-y:scroll'>");
+                                strb.Append("<div style='height:200px;overflow-y:scroll'>");
                                 strb.Append("<table width='100%' cellpadding='2' cellspacing='0' name='staff'  id='tblstaff_" + dr["comitteno"].ToString() + "' class='popupTable'>");
                                     strb.Append("<tr class='gvHeaderStyle'><td></td><td>Staff Name</td><td>Designation</td></tr>");
                                     foreach (System.Data.DataRow drstaff in dtemployees.Rows)
@@ -213,7 +213,7 @@ public class Academics_ihworkshop : System.Web.UI.Page
                 strb.Append("<tr>");
                     strb.Append("<td><input type='checkbox' value='" + drstaff["employeeid"].ToString() + "' onclick='onStaffCbClick(this)'/></td>");
                     strb.Append("<td align='left'>" + Html(drstaff["employeename"].ToString()) + "</td>");
-                    strb.Append("<td align='left'><input type='text' name='designation' disbaled='disabled' /></td>");
+                    strb.Append("<td align='left'><input type='text' name='designation' disabled='disabled' /></td>");
                 strb.Append("</tr>");
             }
             strb.Append("</table>");
@@ -296,6 +296,37 @@ public class Academics_ihworkshop : System.Web.UI.Page
             errmsg = "SE";
         }
         return errmsg;
+    }
+
+    [Ajax.AjaxMethod(Ajax.HttpSessionStateRequirement.ReadWrite)]
+    public string SearchStudents(string studentname)
+    {
+        System.Text.StringBuilder strb = new System.Text.StringBuilder();
+        int departmentid = 0; if (Session["DepartmentId"] != null) { departmentid = Convert.ToInt16(Session["DepartmentId"]); }
+        if (departmentid > 0)
+        {
+            NsCAPDAL.CAPAdminDAL objDAL = new NsCAPDAL.CAPAdminDAL();
+            System.Data.DataTable dtable = objDAL.SearchStudents(departmentid, studentname);
+            if (dtable != null)
+            {
+                foreach (System.Data.DataRow dr in dtable.Rows)
+                {
+                    strb.Append("<tr name='" + dr["studentid"].ToString() + "'>");
+                    strb.Append("<td>" + Html(dr["rollno"].ToString()) + "</td>");
+                    strb.Append("<td>" + Html(dr["studentname"].ToString()) + "</td>");
+                    strb.Append("</tr>");
+                }
+            }
+            else
+            {
+                strb.Append("<span class='style24'>Error while getting details</span>");
+            }
+        }
+        else
+        {
+            strb.Append("SE");
+        }
+        return strb.ToString();
     }
 
     [Ajax.AjaxMethod]
