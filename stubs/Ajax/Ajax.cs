@@ -12,7 +12,7 @@ using System.Web.UI;
 
 namespace Ajax
 {
-    public enum HttpSessionStateRequirement { None, Read, ReadWrite }
+    public enum HttpSessionStateRequirement { ReadWrite }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class AjaxMethodAttribute : Attribute
