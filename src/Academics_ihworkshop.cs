@@ -39,10 +39,10 @@ public class Academics_ihworkshop : System.Web.UI.Page
                 {
                     strb.Append("<table width='90%' cellpadding='2' cellspacing='0' class='popupTable' id='tblihworkshops'>");
                     strb.Append("<tr class='gvHeaderStyle'>");
-                    strb.Append("<td align'center'>Sl.No</td>");
+                    strb.Append("<td align='center'>Sl.No</td>");
                     strb.Append("<td align='left'>Theme</td>");
-                    strb.Append("<td align'center'>From Date</td>");
-                    strb.Append("<td align'center'>To Date</td>");
+                    strb.Append("<td align='center'>From Date</td>");
+                    strb.Append("<td align='center'>To Date</td>");
                     strb.Append("<td></td>");
                     strb.Append("<td></td>");
                     strb.Append("</tr>");
@@ -101,7 +101,7 @@ public class Academics_ihworkshop : System.Web.UI.Page
             if (serialno > 0)
             {
                  NsCAPDAL.CAPAdminDAL objDAL=new NsCAPDAL.CAPAdminDAL();
-                 System.Data.DataSet ds=objDAL.GetInHouseWorkshopDetails(serialno);
+                 System.Data.DataSet ds=objDAL.GetInHouseWorkshopDetails(serialno, departmentid);
                  if (ds != null && ds.Tables.Count >= 4)
                  {
                     
@@ -329,10 +329,12 @@ public class Academics_ihworkshop : System.Web.UI.Page
         return strb.ToString();
     }
 
-    [Ajax.AjaxMethod]
+    [Ajax.AjaxMethod(Ajax.HttpSessionStateRequirement.ReadWrite)]
     public string DeleteIHWorkshop(int serialno)
     {
+        int departmentid = 0; if (Session["DepartmentId"] != null) { departmentid = Convert.ToInt16(Session["DepartmentId"]); }
+        if (departmentid <= 0) { return "SE"; }
         NsCAPDAL.CAPAdminDAL objDAL = new NsCAPDAL.CAPAdminDAL();
-        return objDAL.DeleteInHouseWorkshop(serialno);
+        return objDAL.DeleteInHouseWorkshop(serialno, departmentid);
     }
 }

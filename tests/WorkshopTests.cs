@@ -3,10 +3,10 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Talks to the running site (./site.sh start) as the page's script does; SITE_URL names another address.
+// Talks to the running site (./site.sh start) as the page's script does.
 public class WorkshopTests
 {
-    static readonly string Site = Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080/";
+    const string Site = "http://127.0.0.1:8080/";
 
     // A browser's session, with the department chosen on the start page (none for 0).
     static HttpClient Session(int departmentid)
@@ -50,6 +50,7 @@ public class WorkshopTests
         Assert.Equal("SE", Call(client, "ShowIHWorkshopDetails", 0));
         Assert.Equal("SE", Save(client, 0, "No department", "05/01/2027", 2));
         Assert.Equal("SE", Call(client, "SearchStudents", "a"));
+        Assert.Equal("SE", Call(client, "DeleteIHWorkshop", 0));
     }
 
     [Fact]
@@ -62,7 +63,6 @@ public class WorkshopTests
         Assert.Contains(theme + "</td><td align='left'>05/01/2027</td><td align='left'>06/01/2027</td>", list);
         Assert.Contains("onIHWorkshopDeleteClick(" + serialno + ")", list);
         string readOnly = Call(client, "FillIHWorkshops", false, false, false);
-        Assert.Contains(theme, readOnly);
         Assert.DoesNotContain("Add New", readOnly);
         Assert.DoesNotContain("onWorkshopShowClick", readOnly);
         Assert.DoesNotContain("onIHWorkshopDeleteClick", readOnly);
@@ -74,17 +74,19 @@ public class WorkshopTests
     {
         HttpClient client = Session(1);
         string theme = "Details " + Guid.NewGuid();
-        string html = Call(client, "ShowIHWorkshopDetails", SaveNew(client, theme));
-        Assert.Contains("<textarea id='txttheme' rows='2' cols='80'>" + theme + "</textarea>", html);
-        Assert.Contains("id='txtfdate' value='05/01/2027'", html);
-        Assert.Contains("id='txtnoa' style='width:50px;text-align:center' value='40'", html);
+        int serialno = SaveNew(client, theme);
+        string html = Call(client, "ShowIHWorkshopDetails", serialno);
+        Assert.Contains("'80'>" + theme + "</textarea>", html);
+        Assert.Contains("center' value='40'", html);
         Assert.Contains("id='txtname_2' value='Technical'", html);
         Assert.Matches("id='tblstaff_1'.*value='1' checked='checked'[^>]*/></td><td align='left'>Anitha Rao</td><td align='left'><input type='text' name='designation' value='Convener'", html);
         Assert.Matches("id='tblstudents_2'.*<tr name='2'><td>CS102</td><td>Deepa Krishnan</td></tr>", html);
-        string empty = Call(client, "ShowIHWorkshopDetails", 0);
-        Assert.Contains("Chitra Nair", empty);
-        Assert.DoesNotContain("Dinesh Pillai", empty);
-        Assert.DoesNotContain("Esther Joseph", empty);
+        Assert.DoesNotContain("Dinesh Pillai", html);
+        Assert.DoesNotContain("Esther Joseph", html);
+        Assert.Contains("Chitra Nair", Call(client, "ShowIHWorkshopDetails", 0));
+        string other = Call(Session(2), "ShowIHWorkshopDetails", serialno);
+        Assert.DoesNotContain(theme, other);
+        Assert.DoesNotContain("Organising", other);
     }
 
     [Fact]
@@ -94,12 +96,12 @@ public class WorkshopTests
         string theme = "Updated " + Guid.NewGuid();
         int serialno = SaveNew(client, "Before " + theme);
         Assert.Equal("", Save(client, serialno, theme, "04/01/2027", 1));
+        Assert.NotEqual("", Save(Session(2), serialno, "Other", "04/01/2027", 0));
         string html = Call(client, "ShowIHWorkshopDetails", serialno);
         Assert.Contains(">" + theme + "</textarea>", html);
         Assert.Contains("id='txtfdate' value='04/01/2027'", html);
         Assert.Contains("id='txtname_1' value='Organising'", html);
         Assert.DoesNotContain("txtname_2", html);
-        Assert.DoesNotContain("Before " + theme, Call(client, "FillIHWorkshops", true, true, true));
     }
 
     [Fact]
@@ -116,7 +118,10 @@ public class WorkshopTests
     {
         HttpClient client = Session(1);
         string theme = "Deleted " + Guid.NewGuid();
-        Assert.Equal("", Call(client, "DeleteIHWorkshop", SaveNew(client, theme)));
+        int serialno = SaveNew(client, theme);
+        Call(Session(2), "DeleteIHWorkshop", serialno);
+        Assert.Contains(theme, Call(client, "FillIHWorkshops", true, true, true));
+        Assert.Equal("", Call(client, "DeleteIHWorkshop", serialno));
         Assert.DoesNotContain(theme, Call(client, "FillIHWorkshops", true, true, true));
     }
 

@@ -7,18 +7,10 @@
     <script src="../node_modules/jquery/dist/jquery.min.js"></script>
     <script src="../node_modules/jquery-ui/dist/jquery-ui.min.js"></script>
 <style>
-body { font-family: Arial, sans-serif; font-size: 13px; }
-h1 { font-size: 15px; margin: 12px 0 4px; }
-.popupTable { border-collapse: collapse; margin: 6px auto; }
-.popupTable td { border: 1px solid #c8d0d8; }
-.gvHeaderStyle td { background: #3b5b7b; color: #fff; font-weight: bold; }
-.buttonStyle, .newbuttonStyle { background: #3b5b7b; color: #fff; border: 0; padding: 5px 16px; cursor: pointer; }
-.editimage, .deleteimage { cursor: pointer; color: #1a5fb4; text-decoration: underline; }
+.editimage, .deleteimage { text-decoration: underline; }
 .editimage::after { content: 'Edit'; }
 .deleteimage::after { content: 'Delete'; }
-.style24 { color: #c01c28; }
 #divsearch { position: absolute; background: #fff; border: 1px solid #888; }
-#divsearch tr, table[name='students'] tr[name] { cursor: pointer; }
 </style>
 <script>
 var workshopserialno = 0, searchtable = null;
@@ -108,7 +100,7 @@ function saveWorkshop(filename) {
 function onIHWorkshopDeleteClick(serialno) {
   if (!confirm('Delete this workshop?')) { return; }
   Academics_ihworkshop.DeleteIHWorkshop(serialno, function (r) {
-    if (r.value !== '') { alert(r.value || r.error); }
+    if (signedIn(r.value) && r.value !== '') { alert(r.value || r.error); }
     fillWorkshops();
   });
 }

@@ -40,15 +40,17 @@ namespace NsCAPDAL
             return ds == null ? null : ds.Tables[0];
         }
 
-        public DataSet GetInHouseWorkshopDetails(int serialno)
+        public DataSet GetInHouseWorkshopDetails(int serialno, int departmentid)
         {
-            return Fill("SELECT theme, objective, to_char(fromdate, 'DD/MM/YYYY') AS fdate, to_char(todate, 'DD/MM/YYYY') AS tdate, remarks, noa"
-                + " FROM inhouseworkshop WHERE serialno = @serialno;"
+            DataSet ds = Fill("SELECT theme, objective, to_char(fromdate, 'DD/MM/YYYY') AS fdate, to_char(todate, 'DD/MM/YYYY') AS tdate, remarks, noa"
+                + " FROM inhouseworkshop WHERE serialno = @serialno AND departmentid = @departmentid;"
                 + " SELECT comitteno, comittename FROM ihworkshopcomitte WHERE serialno = @serialno ORDER BY comitteno;"
                 + " SELECT comitteno, staffid, designation FROM ihworkshopcomittestaff WHERE serialno = @serialno;"
                 + " SELECT c.comitteno, c.studentid, s.rollno, s.studentname FROM ihworkshopcomittestudent c"
                 + " JOIN student s ON s.studentid = c.studentid WHERE c.serialno = @serialno ORDER BY s.rollno",
-                new NpgsqlParameter("serialno", serialno));
+                new NpgsqlParameter("serialno", serialno), new NpgsqlParameter("departmentid", departmentid));
+            if (ds != null && ds.Tables[0].Rows.Count == 0) { ds.Clear(); }
+            return ds;
         }
 
         public DataTable SearchStudents(int departmentid, string studentname)
@@ -74,14 +76,14 @@ namespace NsCAPDAL
                             ? "INSERT INTO inhouseworkshop (departmentid, theme, objective, fromdate, todate, remarks, noa, filename)"
                                 + " VALUES (@departmentid, @theme, @objective, CAST(@fromdate AS date), CAST(@todate AS date), @remarks, @noa, @filename) RETURNING serialno"
                             : "UPDATE inhouseworkshop SET theme = @theme, objective = @objective, fromdate = CAST(@fromdate AS date), todate = CAST(@todate AS date),"
-                                + " remarks = @remarks, noa = @noa, filename = COALESCE(NULLIF(@filename, ''), filename) WHERE serialno = @serialno;"
-                                + " DELETE FROM ihworkshopcomitte WHERE serialno = @serialno; SELECT @serialno", con, tran);
+                                + " remarks = @remarks, noa = @noa, filename = COALESCE(NULLIF(@filename, ''), filename) WHERE serialno = @serialno AND departmentid = @departmentid;"
+                                + " DELETE FROM ihworkshopcomitte WHERE serialno = @serialno; SELECT serialno FROM inhouseworkshop WHERE serialno = @serialno AND departmentid = @departmentid", con, tran);
                         foreach (var parameter in new (string, object)[] { ("serialno", serialno), ("departmentid", departmentid), ("theme", theme), ("objective", objective),
                             ("fromdate", fromdate), ("todate", todate), ("remarks", description), ("noa", noofattended), ("filename", filename) })
                         {
                             cmd.Parameters.AddWithValue(parameter.Item1, parameter.Item2);
                         }
-                        serialno = Convert.ToInt32(cmd.ExecuteScalar());
+                        serialno = (int)(cmd.ExecuteScalar() ?? throw new Exception("No such workshop"));
                         InsertRows(con, tran, "ihworkshopcomitte", dtcommittes, serialno);
                         InsertRows(con, tran, "ihworkshopcomittestaff", dtcommittestaff, serialno);
                         InsertRows(con, tran, "ihworkshopcomittestudent", dtcommittestudents, serialno);
@@ -115,14 +117,14 @@ namespace NsCAPDAL
             }
         }
 
-        public string DeleteInHouseWorkshop(int serialno)
+        public string DeleteInHouseWorkshop(int serialno, int departmentid)
         {
             try
             {
                 using (NpgsqlConnection con = Connection())
                 {
                     con.Open();
-                    new NpgsqlCommand("DELETE FROM inhouseworkshop WHERE serialno = @serialno", con) { Parameters = { new NpgsqlParameter("serialno", serialno) } }.ExecuteNonQuery();
+                    new NpgsqlCommand("DELETE FROM inhouseworkshop WHERE serialno = @serialno AND departmentid = @departmentid", con) { Parameters = { new NpgsqlParameter("serialno", serialno), new NpgsqlParameter("departmentid", departmentid) } }.ExecuteNonQuery();
                 }
                 return string.Empty;
             }

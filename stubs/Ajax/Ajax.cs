@@ -17,7 +17,6 @@ namespace Ajax
     [AttributeUsage(AttributeTargets.Method)]
     public class AjaxMethodAttribute : Attribute
     {
-        public AjaxMethodAttribute() { }
         public AjaxMethodAttribute(HttpSessionStateRequirement requirement) { }
     }
 
