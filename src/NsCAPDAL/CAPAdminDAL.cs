@@ -76,8 +76,8 @@ namespace NsCAPDAL
                             ? "INSERT INTO inhouseworkshop (departmentid, theme, objective, fromdate, todate, remarks, noa, filename)"
                                 + " VALUES (@departmentid, @theme, @objective, CAST(@fromdate AS date), CAST(@todate AS date), @remarks, @noa, @filename) RETURNING serialno"
                             : "UPDATE inhouseworkshop SET theme = @theme, objective = @objective, fromdate = CAST(@fromdate AS date), todate = CAST(@todate AS date),"
-                                + " remarks = @remarks, noa = @noa, filename = COALESCE(NULLIF(@filename, ''), filename) WHERE serialno = @serialno AND departmentid = @departmentid;"
-                                + " DELETE FROM ihworkshopcomitte WHERE serialno = @serialno; SELECT serialno FROM inhouseworkshop WHERE serialno = @serialno AND departmentid = @departmentid", con, tran);
+                                + " remarks = @remarks, noa = @noa, filename = COALESCE(NULLIF(@filename, ''), filename) WHERE serialno = @serialno AND departmentid = @departmentid RETURNING serialno;"
+                                + " DELETE FROM ihworkshopcomitte WHERE serialno = @serialno", con, tran);
                         foreach (var parameter in new (string, object)[] { ("serialno", serialno), ("departmentid", departmentid), ("theme", theme), ("objective", objective),
                             ("fromdate", fromdate), ("todate", todate), ("remarks", description), ("noa", noofattended), ("filename", filename) })
                         {
